@@ -1,0 +1,458 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace CoreSync
+{
+    /// <summary>
+    /// Static gateway to the device. A shared reference count decides when RAPI is actually started
+    /// and stopped, and getContacts maps the device contact store into Contact objects.
+    /// </summary>
+    public class ObjectStore
+    {
+        /// <summary>
+        /// Number of outstanding Init calls, including the one made inside getContacts. UnInit
+        /// never leaves it below zero.
+        /// </summary>
+        private static int pvt_iInitCount = 0;
+
+        [DllImport("rapi.dll")]
+        private static extern int CeRapiInit();
+
+        [DllImport("rapi.dll")]
+        private static extern int CeRapiUninit();
+
+        /// <summary>
+        /// Only a caller that finds the count at zero starts RAPI; later callers just raise the
+        /// count. The count is raised even when start-up fails, so every Init, successful or not,
+        /// is paired with one UnInit. Returns false only when CeRapiInit returns -2147467259; any
+        /// other result counts as success.
+        /// </summary>
+        public static bool Init()
+        {
+            bool tmpVal = true;
+            if (pvt_iInitCount == 0)
+            {
+                if (CeRapiInit() == -2147467259)
+                {
+                    tmpVal = false;
+                }
+            }
+
+            pvt_iInitCount++;
+            return tmpVal;
+        }
+
+        /// <summary>
+        /// Only the call that brings the count back to zero shuts RAPI down. An unmatched call
+        /// drops the count to -1, which skips the shutdown and is then clamped back to zero, so
+        /// surplus calls have no effect.
+        /// </summary>
+        public static void UnInit()
+        {
+            pvt_iInitCount--;
+            if (pvt_iInitCount == 0)
+            {
+                CeRapiUninit();
+            }
+
+            if (pvt_iInitCount < 0)
+            {
+                pvt_iInitCount = 0;
+            }
+        }
+
+        /// <summary>
+        /// Reads every record of the device database named "Contacts Database" into a Contact, in
+        /// record index order. Each field is looked up by numeric ID. A missing field leaves the
+        /// matching property at its default: a null string or a default DateTime. An empty database
+        /// gives an empty collection. Throws if RAPI cannot be started.
+        /// </summary>
+        public static Contacts getContacts()
+        {
+            bool bInit = true;
+            Contact pContact;
+            Record pRecord;
+            Field pF;
+            Field f;
+            Field z;
+            Field zs;
+            Field c;
+            Field l;
+            Field z1;
+            Field f1;
+            Field f2;
+            Field fHomeProvince;
+            Field fOfficeProvince;
+            Field lp;
+            Field h;
+            Field hc;
+            Field ah;
+            Field fn;
+            Field mn;
+            Field s;
+            Field oc;
+            Field oc1;
+            Field ft;
+            Field l1;
+            Field w;
+            Field fHomeCountry;
+            Field fHomeFax;
+            Field fHomeStreet;
+            Field fHomeTel;
+            Field fHomeTel2;
+            Field fHomeZipcode;
+            Field fJob;
+            Field fLastName;
+            Field fMiddleName;
+            Field fMobileTel;
+            Field fOfficeCity;
+            Field fOfficeCountry;
+            Field fOfficeFax;
+            Field fOfficeLocation;
+            Field fOfficeStreet;
+            Field fOfficeTel;
+            Field fOfficeTel2;
+            Field fOfficeZipcode;
+            Field fUnit;
+            Field fWebpage;
+            int i;
+            int cnt;
+            Database pDatabase;
+            Contacts collContacts;
+            // Same start-up rule as Init, inlined: RAPI is started only when no other caller holds
+            // it, and only -2147467259 is treated as failure.
+            if (pvt_iInitCount == 0) { if (CeRapiInit() == -2147467259) { bInit = false; } }
+
+            // The count is raised before the failure check, so it goes up on the throwing path
+            // too.
+            pvt_iInitCount++;
+            if (bInit == false)
+            {
+                throw new Exception("Could not initialize RAPI. ObjectStore::Init() failed.");
+            }
+
+            collContacts = new Contacts();
+            pDatabase = new Database("Contacts Database");
+            cnt = pDatabase.getRecordCount();
+            i = 0;
+            // The do/while body runs at least once, so this guard is what keeps an empty database
+            // from reading record 0.
+            if (0 < cnt)
+            {
+                do
+                {
+                    pContact = new Contact();
+                    // Records are addressed by position 0 to cnt-1. cnt is taken once, before the
+                    // loop.
+                    pRecord = pDatabase.getRecord(i);
+                    // This field and IDs 16385 and 43681 are read with getDateValue; every other
+                    // field is read as a string.
+                    f1 = pRecord.getFieldByID(16387);
+                    if (f1 != null)
+                    {
+                        DateTime tmp_0 = f1.getDateValue();
+                        pContact.anniversary = tmp_0;
+                    }
+
+                    f = pRecord.getFieldByID(16386);
+                    if (f != null)
+                    {
+                        pContact.assistant = f.getStringValue();
+                    }
+
+                    fn = pRecord.getFieldByID(16388);
+                    if (fn != null)
+                    {
+                        pContact.assistantTel = fn.getStringValue();
+                    }
+
+                    ft = pRecord.getFieldByID(16393);
+                    if (ft != null)
+                    {
+                        pContact.beeper = ft.getStringValue();
+                    }
+
+                    mn = pRecord.getFieldByID(16385);
+                    if (mn != null)
+                    {
+                        DateTime tmp_1 = mn.getDateValue();
+                        pContact.birthDate = tmp_1;
+                    }
+
+                    oc = pRecord.getFieldByID(14878);
+                    if (oc != null)
+                    {
+                        pContact.carTel = oc.getStringValue();
+                    }
+
+                    oc1 = pRecord.getFieldByID(16390);
+                    if (oc1 != null)
+                    {
+                        pContact.children = oc1.getStringValue();
+                    }
+
+                    // customID, hashValue and timeStamp are read here, but ToBlindString leaves
+                    // them out, so they do not affect a contact's hash.
+                    c = pRecord.getFieldByID(43680);
+                    if (c != null)
+                    {
+                        pContact.customID = c.getStringValue();
+                    }
+
+                    l1 = pRecord.getFieldByID(16515);
+                    if (l1 != null)
+                    {
+                        pContact.email = l1.getStringValue();
+                    }
+
+                    l = pRecord.getFieldByID(16531);
+                    if (l != null)
+                    {
+                        pContact.email2 = l.getStringValue();
+                    }
+
+                    s = pRecord.getFieldByID(16547);
+                    if (s != null)
+                    {
+                        pContact.email3 = s.getStringValue();
+                    }
+
+                    z = pRecord.getFieldByID(14854);
+                    if (z != null)
+                    {
+                        pContact.firstName = z.getStringValue();
+                    }
+
+                    w = pRecord.getFieldByID(16403);
+                    if (w != null)
+                    {
+                        pContact.fullName = w.getStringValue();
+                    }
+
+                    h = pRecord.getFieldByID(43682);
+                    if (h != null)
+                    {
+                        pContact.hashValue = h.getStringValue();
+                    }
+
+                    hc = pRecord.getFieldByID(16449);
+                    if (hc != null)
+                    {
+                        pContact.homeCity = hc.getStringValue();
+                    }
+
+                    fHomeCountry = pRecord.getFieldByID(16452);
+                    if (fHomeCountry != null)
+                    {
+                        pContact.homeCountry = fHomeCountry.getStringValue();
+                    }
+
+                    fHomeFax = pRecord.getFieldByID(14885);
+                    if (fHomeFax != null)
+                    {
+                        pContact.homeFax = fHomeFax.getStringValue();
+                    }
+
+                    fHomeProvince = pRecord.getFieldByID(16450);
+                    if (fHomeProvince != null)
+                    {
+                        pContact.homeProvince = fHomeProvince.getStringValue();
+                    }
+
+                    fHomeStreet = pRecord.getFieldByID(16448);
+                    if (fHomeStreet != null)
+                    {
+                        pContact.homeStreet = fHomeStreet.getStringValue();
+                    }
+
+                    fHomeTel = pRecord.getFieldByID(14857);
+                    if (fHomeTel != null)
+                    {
+                        pContact.homeTel = fHomeTel.getStringValue();
+                    }
+
+                    fHomeTel2 = pRecord.getFieldByID(14895);
+                    if (fHomeTel2 != null)
+                    {
+                        pContact.homeTel2 = fHomeTel2.getStringValue();
+                    }
+
+                    fHomeZipcode = pRecord.getFieldByID(16451);
+                    if (fHomeZipcode != null)
+                    {
+                        pContact.homeZipcode = fHomeZipcode.getStringValue();
+                    }
+
+                    fJob = pRecord.getFieldByID(14871);
+                    if (fJob != null)
+                    {
+                        pContact.job = fJob.getStringValue();
+                    }
+
+                    fLastName = pRecord.getFieldByID(14865);
+                    if (fLastName != null)
+                    {
+                        pContact.lastName = fLastName.getStringValue();
+                    }
+
+                    fMiddleName = pRecord.getFieldByID(16420);
+                    if (fMiddleName != null)
+                    {
+                        pContact.middleName = fMiddleName.getStringValue();
+                    }
+
+                    fMobileTel = pRecord.getFieldByID(14876);
+                    if (fMobileTel != null)
+                    {
+                        pContact.mobileTel = fMobileTel.getStringValue();
+                    }
+
+                    fOfficeCity = pRecord.getFieldByID(16454);
+                    if (fOfficeCity != null)
+                    {
+                        pContact.officeCity = fOfficeCity.getStringValue();
+                    }
+
+                    fOfficeCountry = pRecord.getFieldByID(16457);
+                    if (fOfficeCountry != null)
+                    {
+                        pContact.officeCountry = fOfficeCountry.getStringValue();
+                    }
+
+                    fOfficeFax = pRecord.getFieldByID(14884);
+                    if (fOfficeFax != null)
+                    {
+                        pContact.officeFax = fOfficeFax.getStringValue();
+                    }
+
+                    fOfficeLocation = pRecord.getFieldByID(14873);
+                    if (fOfficeLocation != null)
+                    {
+                        pContact.officeLocation = fOfficeLocation.getStringValue();
+                    }
+
+                    fOfficeProvince = pRecord.getFieldByID(16455);
+                    if (fOfficeProvince != null)
+                    {
+                        pContact.officeProvince = fOfficeProvince.getStringValue();
+                    }
+
+                    fOfficeStreet = pRecord.getFieldByID(16453);
+                    if (fOfficeStreet != null)
+                    {
+                        pContact.officeStreet = fOfficeStreet.getStringValue();
+                    }
+
+                    fOfficeTel = pRecord.getFieldByID(14856);
+                    if (fOfficeTel != null)
+                    {
+                        pContact.officeTel = fOfficeTel.getStringValue();
+                    }
+
+                    fOfficeTel2 = pRecord.getFieldByID(16391);
+                    if (fOfficeTel2 != null)
+                    {
+                        pContact.officeTel2 = fOfficeTel2.getStringValue();
+                    }
+
+                    fOfficeZipcode = pRecord.getFieldByID(16456);
+                    if (fOfficeZipcode != null)
+                    {
+                        pContact.officeZipcode = fOfficeZipcode.getStringValue();
+                    }
+
+                    // The OID comes from the record itself, not from a field, so every contact
+                    // gets one even when all its fields are missing.
+                    pContact.OID = pRecord.getOID();
+                    f2 = pRecord.getFieldByID(16459);
+                    if (f2 != null)
+                    {
+                        pContact.otherCity = f2.getStringValue();
+                    }
+
+                    lp = pRecord.getFieldByID(16462);
+                    if (lp != null)
+                    {
+                        pContact.otherCountry = lp.getStringValue();
+                    }
+
+                    zs = pRecord.getFieldByID(16460);
+                    if (zs != null)
+                    {
+                        pContact.otherProvince = zs.getStringValue();
+                    }
+
+                    z1 = pRecord.getFieldByID(16458);
+                    if (z1 != null)
+                    {
+                        pContact.otherStreet = z1.getStringValue();
+                    }
+
+                    // From here on pF is reused for each lookup. Each value is copied into
+                    // pContact before pF is reassigned.
+                    pF = pRecord.getFieldByID(16461);
+                    if (pF != null)
+                    {
+                        pContact.otherZipcode = pF.getStringValue();
+                    }
+
+                    pF = pRecord.getFieldByID(14877);
+                    if (pF != null)
+                    {
+                        pContact.radioTel = pF.getStringValue();
+                    }
+
+                    pF = pRecord.getFieldByID(14870);
+                    if (pF != null)
+                    {
+                        pContact.society = pF.getStringValue();
+                    }
+
+                    pF = pRecord.getFieldByID(16394);
+                    if (pF != null)
+                    {
+                        pContact.spouse = pF.getStringValue();
+                    }
+
+                    pF = pRecord.getFieldByID(14853);
+                    if (pF != null)
+                    {
+                        pContact.suffix = pF.getStringValue();
+                    }
+
+                    pF = pRecord.getFieldByID(43681);
+                    if (pF != null)
+                    {
+                        DateTime tmp_2 = pF.getDateValue();
+                        pContact.timeStamp = tmp_2;
+                    }
+
+                    ah = pRecord.getFieldByID(16419);
+                    if (ah != null)
+                    {
+                        pContact.title = ah.getStringValue();
+                    }
+
+                    fUnit = pRecord.getFieldByID(14872);
+                    if (fUnit != null)
+                    {
+                        pContact.unit = fUnit.getStringValue();
+                    }
+
+                    fWebpage = pRecord.getFieldByID(16392);
+                    if (fWebpage != null)
+                    {
+                        pContact.webpage = fWebpage.getStringValue();
+                    }
+
+                    // Contacts are added in record index order.
+                    collContacts.add(pContact);
+                    i++;
+                }
+                while (i < cnt);
+            }
+
+            return collContacts;
+        }
+    }
+}
