@@ -100,6 +100,52 @@ namespace CoreSync
 		}
 
 		/// <summary>
+		/// Sets the type that matches the value (short 2, int 3, double 5,
+		/// bool 11, ushort 18, uint 19, string 31, DateTime 64) and stores
+		/// the value in its slot, so getValue gives it back.
+		/// A value of any other type, null among them, changes nothing.
+		/// </summary>
+		/// <param name="oValue"></param>
+		public void setValue(object oValue)
+		{
+			switch (oValue)
+			{
+				case short wValue:
+					setType(SHORT);
+					setShortValue(wValue);
+					break;
+				case int dwValue:
+					setType(INT);
+					setIntValue(dwValue);
+					break;
+				case double dblValue:
+					setType(DOUBLE);
+					setDoubleValue(dblValue);
+					break;
+				case bool bValue:
+					setType(BOOL);
+					setBoolValue(bValue);
+					break;
+				case ushort wValue:
+					setType(USHORT);
+					setUShortValue(wValue);
+					break;
+				case uint uiValue:
+					setType(UINT);
+					setUIntValue(uiValue);
+					break;
+				case string sValue:
+					setType(STRING);
+					setStringValue(sValue);
+					break;
+				case DateTime dtValue:
+					setType(DATETIME);
+					setDateValue(dtValue);
+					break;
+			}
+		}
+
+		/// <summary>
 		/// This is used when type = 31 (String)
 		/// Returns the value of the Field
 		/// </summary>

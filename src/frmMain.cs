@@ -15,6 +15,15 @@ namespace CoreSync
         private System.Windows.Forms.DataGridView dgvRecords;
         private System.ComponentModel.Container components;
 
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        [STAThread]
+        static void Main()
+        {
+            Application.Run(new frmMain());
+        }
+
         public frmMain()
         {
             // If InitializeComponent throws, the partly built form is disposed before the
@@ -152,7 +161,9 @@ namespace CoreSync
             }
 
             // All rows are created in one call, so grid row i matches record i.
-            dgvRecords.Rows.Add(columns.getRowCount());
+            // Rows.Add refuses a count of 0, so an empty database adds none.
+            if (columns.getRowCount() > 0)
+                dgvRecords.Rows.Add(columns.getRowCount());
 
             for (int i = 0; i < columns.getRowCount(); i++)
             {
