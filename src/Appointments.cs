@@ -12,30 +12,39 @@ namespace CoreSync
 		private ArrayList pvt_oAppointments;
 		public Appointments()
 		{
+			pvt_oAppointments = new ArrayList();
 		}
-		/// <summary>
-		/// This always returns 0, whatever add was given, so loops bounded by getCount never run.
-		/// </summary>
 		public int getCount()
 		{
-			return 0;
+			return pvt_oAppointments.Count;
 		}
-		/// <summary>
-		/// Any index, even a negative one, yields a new empty Appointment.
-		/// </summary>
 		public Appointment get(int index)
 		{
-			return new Appointment();
+			if(index >= pvt_oAppointments.Count || index < 0)
+			{
+				throw new Exception("Index out of bound in Appointments::get(int index)");
+			}
+			return (Appointment) pvt_oAppointments[index];
 		}
 		public void add(Appointment ap)
 		{
+			pvt_oAppointments.Add(ap);
 		}
 		public void remove(Appointment ap)
 		{
+			pvt_oAppointments.Remove(ap);
 		}
 	
 		public void remove(int index)
 		{
+			if (index < pvt_oAppointments.Count)
+			{
+				pvt_oAppointments.RemoveAt(index);
+			}
+			else
+			{
+				throw new Exception("Index out of bound in Appointments::remove(int index)");
+			}
 		}
 		public int getCountFromPocketPC()
 		{

@@ -11,8 +11,8 @@ namespace CoreSync
 	[XmlRootAttribute("contacts")]
 	public class Contacts : IDisposable
 	{
-		[XmlElement("item")]
-		ArrayList pvt_oContacts;	
+		[XmlElement("item", typeof(Contact))]
+		public ArrayList pvt_oContacts;	
 		public Contacts()
 		{
 			pvt_oContacts = new ArrayList();
