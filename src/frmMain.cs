@@ -121,61 +121,67 @@ namespace CoreSync
 
         private void button1_Click(object sender, System.EventArgs e)
         {
-            // Init and UnInit bracket the whole load, so RAPI is held for the entire read.
+            // Init and UnInit bracket the whole load, so RAPI is held for the entire read and released
+            // even when the load throws.
             ObjectStore.Init();
-            Database pDatabase = ObjectStore.getDatabase(txtDBName.Text);
-
-            NamedTable columns = new NamedTable();
-            // rowHeader collects the union of names in first-seen order: "OID" first, then each
-            // field ID in the order records first supply it. Only its names become columns.
-            NamedRow rowHeader = new NamedRow();
-            for (int i = 0; i < pDatabase.getRecordCount(); i++)
+            try
             {
-                Record pRecord = pDatabase.getRecord(i);
-                String sOID = Convert.ToString(pRecord.getOID());
-                int iFields = pRecord.getFieldCount();
+                Database pDatabase = ObjectStore.getDatabase(txtDBName.Text);
 
-                NamedRow row = columns.newRow();
-
-                row.addItem("OID", sOID);
-                rowHeader.addItem("OID", sOID);
-
-                for (int ix = 0; ix < iFields; ix++)
+                NamedTable columns = new NamedTable();
+                // rowHeader collects the union of names in first-seen order: "OID" first, then each
+                // field ID in the order records first supply it. Only its names become columns.
+                NamedRow rowHeader = new NamedRow();
+                for (int i = 0; i < pDatabase.getRecordCount(); i++)
                 {
-                    Field oField = pRecord.getField(ix);
+                    Record pRecord = pDatabase.getRecord(i);
+                    String sOID = Convert.ToString(pRecord.getOID());
+                    int iFields = pRecord.getFieldCount();
 
-                    int fID = oField.getID();
+                    NamedRow row = columns.newRow();
 
-                    // Field IDs become column names as decimal text, e.g. 16387 becomes "16387".
-                    rowHeader.addItem(Convert.ToString(fID), Convert.ToString(oField.getValue()));
-                    row.addItem(Convert.ToString(fID), Convert.ToString(oField.getValue()));
+                    row.addItem("OID", sOID);
+                    rowHeader.addItem("OID", sOID);
+
+                    for (int ix = 0; ix < iFields; ix++)
+                    {
+                        Field oField = pRecord.getField(ix);
+
+                        int fID = oField.getID();
+
+                        // Field IDs become column names as decimal text, e.g. 16387 becomes "16387".
+                        rowHeader.addItem(Convert.ToString(fID), Convert.ToString(oField.getValue()));
+                        row.addItem(Convert.ToString(fID), Convert.ToString(oField.getValue()));
+                    }
                 }
-            }
 
-            dgvRecords.Rows.Clear();
-            dgvRecords.Columns.Clear();
+                dgvRecords.Rows.Clear();
+                dgvRecords.Columns.Clear();
 
-            for (int ix = 0; ix < rowHeader.getValuesCount(); ix++)
-            {
-                dgvRecords.Columns.Add(rowHeader.getValueName(ix), rowHeader.getValueName(ix));
-            }
-
-            // All rows are created in one call, so grid row i matches record i.
-            // Rows.Add refuses a count of 0, so an empty database adds none.
-            if (columns.getRowCount() > 0)
-                dgvRecords.Rows.Add(columns.getRowCount());
-
-            for (int i = 0; i < columns.getRowCount(); i++)
-            {
-                NamedRow row = columns.getRow(i);
                 for (int ix = 0; ix < rowHeader.getValuesCount(); ix++)
                 {
-                    // A record lacking a field gets "" in that column.
-                    dgvRecords.Rows[i].Cells[ix].Value = row.getValue(rowHeader.getValueName(ix));
+                    dgvRecords.Columns.Add(rowHeader.getValueName(ix), rowHeader.getValueName(ix));
+                }
+
+                // All rows are created in one call, so grid row i matches record i.
+                // Rows.Add refuses a count of 0, so an empty database adds none.
+                if (columns.getRowCount() > 0)
+                    dgvRecords.Rows.Add(columns.getRowCount());
+
+                for (int i = 0; i < columns.getRowCount(); i++)
+                {
+                    NamedRow row = columns.getRow(i);
+                    for (int ix = 0; ix < rowHeader.getValuesCount(); ix++)
+                    {
+                        // A record lacking a field gets "" in that column.
+                        dgvRecords.Rows[i].Cells[ix].Value = row.getValue(rowHeader.getValueName(ix));
+                    }
                 }
             }
-
-            ObjectStore.UnInit();
+            finally
+            {
+                ObjectStore.UnInit();
+            }
         }
 
         protected override void Dispose(bool disposing)
