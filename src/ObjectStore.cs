@@ -121,28 +121,28 @@ namespace CoreSync
         {
             Contact pContact;
             Field pF;
-            Field f;
-            Field z;
-            Field zs;
-            Field c;
-            Field l;
-            Field z1;
-            Field f1;
-            Field f2;
+            Field fAssistant;
+            Field fFirstName;
+            Field fOtherProvince;
+            Field fCustomID;
+            Field fEmail2;
+            Field fOtherStreet;
+            Field fAnniversary;
+            Field fOtherCity;
             Field fHomeProvince;
             Field fOfficeProvince;
-            Field lp;
-            Field h;
-            Field hc;
-            Field ah;
-            Field fn;
-            Field mn;
-            Field s;
-            Field oc;
-            Field oc1;
-            Field ft;
-            Field l1;
-            Field w;
+            Field fOtherCountry;
+            Field fHashValue;
+            Field fHomeCity;
+            Field fTitle;
+            Field fAssistantTel;
+            Field fBirthDate;
+            Field fEmail3;
+            Field fCarTel;
+            Field fChildren;
+            Field fBeeper;
+            Field fEmail;
+            Field fFullName;
             Field fHomeCountry;
             Field fHomeFax;
             Field fHomeStreet;
@@ -166,98 +166,96 @@ namespace CoreSync
             pContact = new Contact();
             // This field and IDs 16385 and 43681 are read with getDateValue; every other
             // field is read as a string.
-            f1 = pRecord.getFieldByID(16387);
-            if (f1 != null)
+            fAnniversary = pRecord.getFieldByID(16387);
+            if (fAnniversary != null)
             {
-                DateTime tmp_0 = f1.getDateValue();
-                pContact.anniversary = tmp_0;
+                pContact.anniversary = fAnniversary.getDateValue();
             }
 
-            f = pRecord.getFieldByID(16386);
-            if (f != null)
+            fAssistant = pRecord.getFieldByID(16386);
+            if (fAssistant != null)
             {
-                pContact.assistant = f.getStringValue();
+                pContact.assistant = fAssistant.getStringValue();
             }
 
-            fn = pRecord.getFieldByID(16388);
-            if (fn != null)
+            fAssistantTel = pRecord.getFieldByID(16388);
+            if (fAssistantTel != null)
             {
-                pContact.assistantTel = fn.getStringValue();
+                pContact.assistantTel = fAssistantTel.getStringValue();
             }
 
-            ft = pRecord.getFieldByID(16393);
-            if (ft != null)
+            fBeeper = pRecord.getFieldByID(16393);
+            if (fBeeper != null)
             {
-                pContact.beeper = ft.getStringValue();
+                pContact.beeper = fBeeper.getStringValue();
             }
 
-            mn = pRecord.getFieldByID(16385);
-            if (mn != null)
+            fBirthDate = pRecord.getFieldByID(16385);
+            if (fBirthDate != null)
             {
-                DateTime tmp_1 = mn.getDateValue();
-                pContact.birthDate = tmp_1;
+                pContact.birthDate = fBirthDate.getDateValue();
             }
 
-            oc = pRecord.getFieldByID(14878);
-            if (oc != null)
+            fCarTel = pRecord.getFieldByID(14878);
+            if (fCarTel != null)
             {
-                pContact.carTel = oc.getStringValue();
+                pContact.carTel = fCarTel.getStringValue();
             }
 
-            oc1 = pRecord.getFieldByID(16390);
-            if (oc1 != null)
+            fChildren = pRecord.getFieldByID(16390);
+            if (fChildren != null)
             {
-                pContact.children = oc1.getStringValue();
+                pContact.children = fChildren.getStringValue();
             }
 
             // customID, hashValue and timeStamp are read here, but ToBlindString leaves
             // them out, so they do not affect a contact's hash.
-            c = pRecord.getFieldByID(43680);
-            if (c != null)
+            fCustomID = pRecord.getFieldByID(43680);
+            if (fCustomID != null)
             {
-                pContact.customID = c.getStringValue();
+                pContact.customID = fCustomID.getStringValue();
             }
 
-            l1 = pRecord.getFieldByID(16515);
-            if (l1 != null)
+            fEmail = pRecord.getFieldByID(16515);
+            if (fEmail != null)
             {
-                pContact.email = l1.getStringValue();
+                pContact.email = fEmail.getStringValue();
             }
 
-            l = pRecord.getFieldByID(16531);
-            if (l != null)
+            fEmail2 = pRecord.getFieldByID(16531);
+            if (fEmail2 != null)
             {
-                pContact.email2 = l.getStringValue();
+                pContact.email2 = fEmail2.getStringValue();
             }
 
-            s = pRecord.getFieldByID(16547);
-            if (s != null)
+            fEmail3 = pRecord.getFieldByID(16547);
+            if (fEmail3 != null)
             {
-                pContact.email3 = s.getStringValue();
+                pContact.email3 = fEmail3.getStringValue();
             }
 
-            z = pRecord.getFieldByID(14854);
-            if (z != null)
+            fFirstName = pRecord.getFieldByID(14854);
+            if (fFirstName != null)
             {
-                pContact.firstName = z.getStringValue();
+                pContact.firstName = fFirstName.getStringValue();
             }
 
-            w = pRecord.getFieldByID(16403);
-            if (w != null)
+            fFullName = pRecord.getFieldByID(16403);
+            if (fFullName != null)
             {
-                pContact.fullName = w.getStringValue();
+                pContact.fullName = fFullName.getStringValue();
             }
 
-            h = pRecord.getFieldByID(43682);
-            if (h != null)
+            fHashValue = pRecord.getFieldByID(43682);
+            if (fHashValue != null)
             {
-                pContact.hashValue = h.getStringValue();
+                pContact.hashValue = fHashValue.getStringValue();
             }
 
-            hc = pRecord.getFieldByID(16449);
-            if (hc != null)
+            fHomeCity = pRecord.getFieldByID(16449);
+            if (fHomeCity != null)
             {
-                pContact.homeCity = hc.getStringValue();
+                pContact.homeCity = fHomeCity.getStringValue();
             }
 
             fHomeCountry = pRecord.getFieldByID(16452);
@@ -383,28 +381,28 @@ namespace CoreSync
             // The OID comes from the record itself, not from a field, so every contact
             // gets one even when all its fields are missing.
             pContact.OID = pRecord.getOID();
-            f2 = pRecord.getFieldByID(16459);
-            if (f2 != null)
+            fOtherCity = pRecord.getFieldByID(16459);
+            if (fOtherCity != null)
             {
-                pContact.otherCity = f2.getStringValue();
+                pContact.otherCity = fOtherCity.getStringValue();
             }
 
-            lp = pRecord.getFieldByID(16462);
-            if (lp != null)
+            fOtherCountry = pRecord.getFieldByID(16462);
+            if (fOtherCountry != null)
             {
-                pContact.otherCountry = lp.getStringValue();
+                pContact.otherCountry = fOtherCountry.getStringValue();
             }
 
-            zs = pRecord.getFieldByID(16460);
-            if (zs != null)
+            fOtherProvince = pRecord.getFieldByID(16460);
+            if (fOtherProvince != null)
             {
-                pContact.otherProvince = zs.getStringValue();
+                pContact.otherProvince = fOtherProvince.getStringValue();
             }
 
-            z1 = pRecord.getFieldByID(16458);
-            if (z1 != null)
+            fOtherStreet = pRecord.getFieldByID(16458);
+            if (fOtherStreet != null)
             {
-                pContact.otherStreet = z1.getStringValue();
+                pContact.otherStreet = fOtherStreet.getStringValue();
             }
 
             // From here on pF is reused for each lookup. Each value is copied into
@@ -442,14 +440,13 @@ namespace CoreSync
             pF = pRecord.getFieldByID(43681);
             if (pF != null)
             {
-                DateTime tmp_2 = pF.getDateValue();
-                pContact.timeStamp = tmp_2;
+                pContact.timeStamp = pF.getDateValue();
             }
 
-            ah = pRecord.getFieldByID(16419);
-            if (ah != null)
+            fTitle = pRecord.getFieldByID(16419);
+            if (fTitle != null)
             {
-                pContact.title = ah.getStringValue();
+                pContact.title = fTitle.getStringValue();
             }
 
             fUnit = pRecord.getFieldByID(14872);
