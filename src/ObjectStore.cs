@@ -29,17 +29,17 @@ namespace CoreSync
         /// </summary>
         public static bool Init()
         {
-            bool tmpVal = true;
+            bool bInit = true;
             if (pvt_iInitCount == 0)
             {
                 if (CeRapiInit() == -2147467259)
                 {
-                    tmpVal = false;
+                    bInit = false;
                 }
             }
 
             pvt_iInitCount++;
-            return tmpVal;
+            return bInit;
         }
 
         /// <summary>
