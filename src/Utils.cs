@@ -16,21 +16,20 @@ namespace CoreSync
             String sContact = ToBlindString(oContact);
             // UTF-16 takes two bytes per char, so a 10-char string needs exactly 20 bytes.
             // Surrogate pairs already count as two chars, so the buffer always fits.
-            Byte[] array = new Byte[sContact.Length << 1];
-            Encoding.Unicode.GetEncoder().GetBytes(sContact.ToCharArray(), 0, sContact.Length, array, 0, true);
+            Byte[] aBytes = new Byte[sContact.Length << 1];
+            Encoding.Unicode.GetEncoder().GetBytes(sContact.ToCharArray(), 0, sContact.Length, aBytes, 0, true);
             MD5 cryptoServiceProvider = new MD5CryptoServiceProvider();
-            Byte[] array2 = cryptoServiceProvider.ComputeHash(array);
+            Byte[] aHash = cryptoServiceProvider.ComputeHash(aBytes);
             StringBuilder builder = new StringBuilder();
-            BitConverter.ToString(array2);
             i = 0;
-            if (0 < array2.Length)
+            if (0 < aHash.Length)
             {
                 do
                 {
-                    builder.AppendFormat("{0:X2}", array2[i]);
+                    builder.AppendFormat("{0:X2}", aHash[i]);
                     i++;
                 }
-                while (i < array2.Length);
+                while (i < aHash.Length);
             }
 
             return builder.ToString().Replace(" ", "");
@@ -43,21 +42,20 @@ namespace CoreSync
         {
             int i;
             String sContact = ToBlindString(oContact);
-            Byte[] array3 = new Byte[sContact.Length << 1];
-            Encoding.Unicode.GetEncoder().GetBytes(sContact.ToCharArray(), 0, sContact.Length, array3, 0, true);
+            Byte[] aBytes = new Byte[sContact.Length << 1];
+            Encoding.Unicode.GetEncoder().GetBytes(sContact.ToCharArray(), 0, sContact.Length, aBytes, 0, true);
             SHA1 cryptoServiceProvider = new SHA1CryptoServiceProvider();
-            Byte[] array4 = cryptoServiceProvider.ComputeHash(array3);
+            Byte[] aHash = cryptoServiceProvider.ComputeHash(aBytes);
             StringBuilder builder = new StringBuilder();
-            BitConverter.ToString(array4);
             i = 0;
-            if (0 < array4.Length)
+            if (0 < aHash.Length)
             {
                 do
                 {
-                    builder.AppendFormat("{0:X2}", array4[i]);
+                    builder.AppendFormat("{0:X2}", aHash[i]);
                     i++;
                 }
-                while (i < array4.Length);
+                while (i < aHash.Length);
             }
 
             return builder.ToString().Replace(" ", "");
