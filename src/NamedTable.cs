@@ -10,9 +10,8 @@ namespace CoreSync
 
         public NamedItem()
         {
-            String a = "";
-            Name = a;
-            Value = a;
+            Name = "";
+            Value = "";
         }
     }
 
