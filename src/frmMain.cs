@@ -46,9 +46,8 @@ namespace CoreSync
 
         private void DisposeComponents()
         {
-            System.ComponentModel.Container container = components;
-            if (container != null)
-                ((IDisposable)container).Dispose();
+            if (components != null)
+                components.Dispose();
         }
 
         private void InitializeComponent()
