@@ -107,7 +107,7 @@ namespace CoreSync
 			Dispose(true);
 			GC.SuppressFinalize(this);
 		}
-		protected virtual void Dispose(bool e)
+		protected virtual void Dispose(bool disposing)
 		{
 		}
 

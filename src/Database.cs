@@ -213,9 +213,9 @@ namespace CoreSync
 		/// The handle is closed only when Dispose is called explicitly. With no finalizer, a
 		/// Database never disposed leaves it open.
 		/// </summary>
-		protected virtual unsafe void Dispose(bool e)
+		protected virtual unsafe void Dispose(bool disposing)
 		{
-			if (e)
+			if (disposing)
 			{
 				Module1.CeCloseHandle(pvt_hDBHandle);
 			}

@@ -276,7 +276,7 @@ namespace CoreSync
 			Dispose(true);
 			GC.SuppressFinalize(this);
 		}
-		protected virtual void Dispose(bool e)
+		protected virtual void Dispose(bool disposing)
 		{
 		}
 

@@ -105,7 +105,7 @@ namespace CoreSync
 			GC.SuppressFinalize(this);
 		}
 
-		protected virtual void Dispose(bool e)
+		protected virtual void Dispose(bool disposing)
 		{
 		}
 	}
