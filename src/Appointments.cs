@@ -54,7 +54,7 @@ namespace CoreSync
 		{   				
 			return new Appointment();
 		}
-		public int putOnPocketPC(Appointment oContact, bool bAdd)
+		public int putOnPocketPC(Appointment oAppointment, bool bAdd)
 		{
 			return 0;
 		}
@@ -63,7 +63,7 @@ namespace CoreSync
 		{
 			return false;
 		}
-		public bool removeFromPocketPC(Appointment oContact)
+		public bool removeFromPocketPC(Appointment oAppointment)
 		{
 			return false;
 		}
