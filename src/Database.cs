@@ -176,7 +176,7 @@ namespace CoreSync
 			UInt32 iOID = Module1.CeWriteRecordProps(pvt_hDBHandle, (UInt32)oRecord.getOID(), (UInt16)iCount, aProps);
 			for (int i = 0; i < iCount; i++)
 			{
-				if (oRecord.getField(i).getType() == 31)
+				if (oRecord.getField(i).getType() == Field.STRING)
 				{
 					Marshal.FreeHGlobal(aProps[i].lpwstr);
 				}
